@@ -619,9 +619,8 @@ public class Staff : MonoBehaviour
                     AttackRun();
                     other.gameObject.layer = 7;
                     other.transform.GetChild(0).gameObject.layer = 7;
+                    MasterAudio.PlaySound3DAtVector3("获得道具", M_Transform.position);
                 }
-                // This sound plays on every touch, even for a used pickup, unlike the other cases.
-                MasterAudio.PlaySound3DAtVector3("获得道具", M_Transform.position);
                 break;
             case "喷气背包":
                 if (other.gameObject.layer != 7)
