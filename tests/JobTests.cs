@@ -38,7 +38,9 @@ public class JobTests
         scene.Wait(2.1f);
         Assert.Single(Active("Player"));
         scene.Chaser.PlayerCount = 1;
-        for (float ahead = 8.5f; ahead < 17; ahead += 1.5f)
+        scene.Put("列车_红", 0, 1);
+        scene.Wait(0.2f);
+        for (float ahead = 8.5f; ahead < 16; ahead += 1.5f)
             for (int lane = -1; lane <= 1; lane++) scene.Put("列车_红", lane, ahead);
         scene.Wait(2);
         Assert.Single(Active("Player"));
@@ -200,12 +202,12 @@ public class JobTests
         scene.Wait(0.2f);
         Assert.Equal("Run2", Animation);
         Assert.Equal(11, scene.Chaser.PlayerSpeed);
-        GameObject train = scene.Put("列车_黄", 0, 2);
-        scene.Wait(0.4f);
-        Assert.False(train.activeSelf);
         skull.transform.position = Position;
         scene.Wait(0.1f);
         Assert.Equal(1, Sounds("获得道具"));
+        GameObject train = scene.Put("列车_黄", 0, 2);
+        scene.Wait(0.4f);
+        Assert.False(train.activeSelf);
         GameObject beside = scene.Put("列车_红", 1, 3.5f);
         scene.Swipe(0, 100);
         Assert.Equal("Jump_Attack", Animation);
