@@ -231,6 +231,7 @@ public class JobTests
         Assert.Equal(0, Position.y, 2);
         Assert.Equal(10, scene.Chaser.PlayerSpeed);
         Assert.True(int.Parse(scene.Counter.text) > 2);
+        Assert.NotEmpty(Active("被绑架的主角"));
         Assert.False(scene.GameOverPanel.activeSelf);
     }
 
