@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class Player : MonoBehaviour
 {
-    public float Speed = 5f;
+    [SerializeField] private float Speed = 5f;
     private bool isRun = false, isDie = true;
     private Rigidbody M_Rigidbody;
     private Staff M_Staff;

@@ -119,7 +119,6 @@ namespace UnityEngine
 
     public class GameObject : Object
     {
-        public override string name { get; set; }
         public int layer;
         public string tag = "Untagged";
         public bool activeSelf = true;
