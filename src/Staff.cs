@@ -164,7 +164,7 @@ public class Staff : MonoBehaviour
             {
                     Left();
             }
-            if (!FlyMode)
+            if (!FlyMode && FingerOver == 0)
             {
                 if (GameCenter.instance.playerinput.Player.Drag.ReadValue<Vector2>().y > 60)
                 {
@@ -372,9 +372,9 @@ public class Staff : MonoBehaviour
     private TimeAction RushTime_Key;
     private void Rush()
     {
-        // Checking the run name means Rush cannot override Run2. The end callback also leaves Run2
-        // in place if it took over meanwhile.
-        if (!RunName.Contains("Rush"))
+        // Checking the effect, not the run name, keeps one Rush timer even when Run2 took over the
+        // run name. The end callback leaves Run2 in place if it took over meanwhile.
+        if (!RushFx.activeSelf)
         {
             RushFx.SetActive(true);
             RunName = "Rush";
@@ -388,7 +388,7 @@ public class Staff : MonoBehaviour
     private TimeAction Attack_key;
     private void AttackRun()
     {
-        if (!RunName.Contains("Run2"))
+        if (!AttackFx.activeSelf)
         {
             RunName = ("Run2");
             PlayerSpeed++;
@@ -554,7 +554,7 @@ public class Staff : MonoBehaviour
                 string Res_Name = "train_Yellow";
                 if (postonspot.gameObject.name.Contains("列车_蓝"))
                     Res_Name = "train_Blue";
-                else if (postonspot.gameObject.name.Contains("列车_黄"))
+                else if (postonspot.gameObject.name.Contains("列车_红"))
                     Res_Name = "train_Red";
                 else if (postonspot.gameObject.name.Contains("路障"))
                     Res_Name = "障碍";

@@ -75,6 +75,9 @@ public class JobTests
         Assert.Equal(0.4f, Position.x, 2);
         for (int i = 0; i < 3; i++) scene.Swipe(-100, 0);
         Assert.Equal(-0.4f, scene.Chaser.Aimpos.x, 3);
+        scene.Swipe(100, 100);
+        Assert.Equal(0, scene.Chaser.Aimpos.x, 3);
+        Assert.Equal(0, Sounds("起跳"));
     }
 
     [Fact]
@@ -167,6 +170,8 @@ public class JobTests
         GameObject train = scene.Put("列车_红", 0, 2);
         scene.Wait(0.5f);
         Assert.True(train.transform.position.y > 1);
+        scene.Put("金骷髅", 0, 1);
+        scene.Wait(0.2f);
         scene.Put("增强1", 0, 1);
         scene.Wait(14);
         Assert.Equal(12, scene.Chaser.PlayerSpeed);
@@ -214,6 +219,10 @@ public class JobTests
         scene.Wait(0.5f);
         Assert.False(beside.activeSelf);
         Assert.False(scene.GameOverPanel.activeSelf);
+        scene.Put("增强1", 0, 1);
+        scene.Put("金骷髅", 0, 2);
+        scene.Wait(0.3f);
+        Assert.Equal(13, scene.Chaser.PlayerSpeed);
     }
 
     [Fact]
@@ -240,7 +249,7 @@ public class JobTests
     {
         scene.Put("喷气背包", 0, 1);
         scene.Wait(1);
-        string[] names = { "列车_蓝", "列车_黄", "路障", "斜面", "列车_绿" }, copies = { "train_Blue", "train_Red", "障碍", "train_Slope", "train_Yellow" };
+        string[] names = { "列车_蓝", "列车_黄", "列车_红", "路障", "斜面" }, copies = { "train_Blue", "train_Yellow", "train_Red", "障碍", "train_Slope" };
         GameObject[] things = names.Select((name, i) => scene.Put(name, i % 3 - 1, 3)).ToArray();
         scene.Wait(0.1f);
         for (int i = 0; i < names.Length; i++)
