@@ -90,16 +90,16 @@ public class Staff : MonoBehaviour
             {
                 // The x offset picks one of three lanes, -0.4, 0 or 0.4, relative to the chaser.
                 // The runner spawns 8 to 15 units ahead.
-                Vector3 SpwanPlayer = M_Transform.position + new Vector3(-0.4f + Random.Range(0, 3) * 0.4f, 0.6f, Random.Range(8, 15f));
+                Vector3 SpawnPos = M_Transform.position + new Vector3(-0.4f + Random.Range(0, 3) * 0.4f, 0.6f, Random.Range(8, 15f));
                 // A runner spawns only where no layer-3 obstacle lies within 0.5, so a blocked
                 // pick skips that tick instead of retrying.
-                Collider[] get = Physics.OverlapSphere(SpwanPlayer, 0.5f, (1 << 3));
-                if (get.Length == 0)
+                Collider[] blockers = Physics.OverlapSphere(SpawnPos, 0.5f, 1 << 3);
+                if (blockers.Length == 0)
                 {
                     PlayerCount++;
-                    GameObject rotateaim = GameCenter.instance.GetObject_Path("Prefab/跑酷素材/Player/Player", SpwanPlayer, Quaternion.identity);
-                    MapSpawn.Instance.AddAllSpawned(rotateaim.transform);
-                    rotateaim.GetComponent<Player>().Init();
+                    GameObject runner = GameCenter.instance.GetObject_Path("Prefab/跑酷素材/Player/Player", SpawnPos, Quaternion.identity);
+                    MapSpawn.Instance.AddAllSpawned(runner.transform);
+                    runner.GetComponent<Player>().Init();
                 }
             }
             yield return new WaitForSeconds(SpawnPlayerSpeed);
@@ -111,9 +111,9 @@ public class Staff : MonoBehaviour
     {
         // The probe is only 0.05 long, so grounding is lost almost as soon as the feet leave
         // layer-3 geometry.
-        bool isground = Physics.Raycast(new Ray(M_Transform.position + FootOffset, Vector3.down), out GroundLine, 0.05f, 1 << 3);
+        bool grounded = Physics.Raycast(new Ray(M_Transform.position + FootOffset, Vector3.down), out GroundLine, 0.05f, 1 << 3);
         Debug.DrawRay(M_Transform.position + FootOffset, Vector3.down * 0.05f, IsGround ? Color.yellow : Color.green);
-        if (isground)
+        if (grounded)
         {
             IsGround = true;
         }
@@ -180,7 +180,7 @@ public class Staff : MonoBehaviour
                 }
                 if (GameCenter.instance.playerinput.Player.Drag.ReadValue<Vector2>().y < -60)
                 {
-                    Rall();
+                    Roll();
                 }
             }
         }
@@ -308,8 +308,8 @@ public class Staff : MonoBehaviour
             Is_Antigravity = true;
             GravityFx.SetActive(true);
             Antigravity_Key = GameCenter.instance.AddTimingAction(10f, () => { 
-                Collider[] get = Physics.OverlapSphere(M_Transform.position, 3f, 1 << 3);
-                foreach (var i in get)
+                Collider[] nearby = Physics.OverlapSphere(M_Transform.position, 3f, 1 << 3);
+                foreach (var i in nearby)
                 {
                     // The per-frame callback lifts nearby layer-3 objects at 2 units per second
                     // until they reach y = 1. Objects tagged "None" are left alone.
@@ -321,8 +321,8 @@ public class Staff : MonoBehaviour
                 Is_Antigravity = false;
                 // When the timer ends, everything in range, including objects that were never
                 // lifted, eases back to y = 0 over 1.5 s.
-                Collider[] get = Physics.OverlapSphere(M_Transform.position, 3f, 1 << 3);
-                foreach (var i in get)
+                Collider[] nearby = Physics.OverlapSphere(M_Transform.position, 3f, 1 << 3);
+                foreach (var i in nearby)
                 {
                     if (!i.gameObject.CompareTag("None"))
                         i.transform.DOMoveY(0, 1.5f).SetEase(Ease.InOutSine);
@@ -332,7 +332,7 @@ public class Staff : MonoBehaviour
         else
         GameCenter.instance.SearchTimingAction(Antigravity_Key).DurationTime += 10f;
     }
-    private void Rall()
+    private void Roll()
     {
         // The forward probe is lowered to 0.15 during the roll so low obstacles pass over it. The
         // animation end callback restores it to 0.22.
@@ -498,17 +498,17 @@ public class Staff : MonoBehaviour
     private void AttractThing(int layer,string name = null)
     {
         Collider[] judge = Physics.OverlapSphere(M_Transform.position, 3f, 1 << layer);
-        foreach (var postonspot in judge)
+        foreach (var target in judge)
         {
             // When no name is given, every object on the layer is pulled; otherwise only names
             // containing it are pulled.
-            if (name == null || name != null && postonspot.name.Contains(name))
+            if (name == null || name != null && target.name.Contains(name))
             {
-                Transform Moving = postonspot.transform;
+                Transform Moving = target.transform;
                 if (layer == 9)
                 {
-                    postonspot.GetComponent<Player>().Stop();
-                    if (Vector3.Distance(Moving.position, M_Transform.position + Vector3.up * 0.3f) < 0.3f) CatchPlayer(postonspot.gameObject);
+                    target.GetComponent<Player>().Stop();
+                    if (Vector3.Distance(Moving.position, M_Transform.position + Vector3.up * 0.3f) < 0.3f) CatchPlayer(target.gameObject);
                 }
                 else
                 if (layer == 6){
@@ -539,32 +539,32 @@ public class Staff : MonoBehaviour
     private void DestroyAroundTrain(float Range)
     {
         Collider[] judge = Physics.OverlapSphere(M_Transform.position, Range, 1 << 3);
-        foreach (var postonspot in judge)
+        foreach (var obstacle in judge)
         {
-            if (!postonspot.gameObject.name.Contains("Road"))
+            if (!obstacle.gameObject.name.Contains("Road"))
             {
                 // Slopes are registered by their parent, so the parent is removed from the spawn
                 // list.
-                if (!postonspot.gameObject.name.Contains("斜面")) { 
-                    MapSpawn.Instance.AllSpawnedRemoveAt(postonspot.transform);
+                if (!obstacle.gameObject.name.Contains("斜面")) { 
+                    MapSpawn.Instance.AllSpawnedRemoveAt(obstacle.transform);
                 }
                 else { 
-                    MapSpawn.Instance.AllSpawnedRemoveAt(postonspot.transform.parent);
+                    MapSpawn.Instance.AllSpawnedRemoveAt(obstacle.transform.parent);
                 }
                 string Res_Name = "train_Yellow";
-                if (postonspot.gameObject.name.Contains("列车_蓝"))
+                if (obstacle.gameObject.name.Contains("列车_蓝"))
                     Res_Name = "train_Blue";
-                else if (postonspot.gameObject.name.Contains("列车_红"))
+                else if (obstacle.gameObject.name.Contains("列车_红"))
                     Res_Name = "train_Red";
-                else if (postonspot.gameObject.name.Contains("路障"))
+                else if (obstacle.gameObject.name.Contains("路障"))
                     Res_Name = "障碍";
-                else if (postonspot.gameObject.name.Contains("斜面"))
+                else if (obstacle.gameObject.name.Contains("斜面"))
                     Res_Name = "train_Slope";
                 else
                     Res_Name = "train_Yellow";
                 // Pooled prebroken copies replace the obstacle, then are reset and returned 4 s
                 // later.
-                RayfireRigidRoot m_rigidroot = GameCenter.instance.GetObject_Preload_Name(Res_Name, postonspot.transform.position, Quaternion.identity).GetComponent<RayfireRigidRoot>();
+                RayfireRigidRoot m_rigidroot = GameCenter.instance.GetObject_Preload_Name(Res_Name, obstacle.transform.position, Quaternion.identity).GetComponent<RayfireRigidRoot>();
                 m_rigidroot.Initialize();
                 MasterAudio.PlaySound3DAtVector3("破碎", M_Transform.position);
                 MasterAudio.PlaySound3DAtVector3("碎片掉落", M_Transform.position);
