@@ -28,7 +28,7 @@ public class Staff : MonoBehaviour
     /// the last y at which the chaser was grounded. Landing from a "Fall" state also restores the
     /// current run animation.
     /// </summary>
-    private bool IsGround { get { return isground; } set { if (JudgeState.Contains("Fall")) { M_AnimancerAnimation.GotoAnimtion(RunName); JudgeState = "Ground"; } if (isground == true) Ground_Y = M_Transform.position.y; isground = value; } }
+    private bool IsGround { get { return isground; } set { if (JudgeState.Contains("Fall")) { M_AnimancerAnimation.GotoAnimtion(RunName); JudgeState = "Ground"; } if (isground) Ground_Y = M_Transform.position.y; isground = value; } }
     [SerializeField]
     private string JudgeState = "Ground";
     public Transform M_TRANSFORM { get => M_Transform; }
@@ -68,9 +68,9 @@ public class Staff : MonoBehaviour
     {
         // The order matters within one frame. Input and collision checks run before movement, and
         // the ground test runs after the move has applied.
-        myupdate+=new NormalAction(UpdateInput);
-        myupdate+=new NormalAction(PlayerMove);
-        myupdate+= new NormalAction(JudgeIsGround);
+        myupdate += UpdateInput;
+        myupdate += PlayerMove;
+        myupdate += JudgeIsGround;
         StartCoroutine(SpawnPlayer());
         ClickInput();
     }
@@ -168,7 +168,7 @@ public class Staff : MonoBehaviour
             {
                 if (GameCenter.instance.playerinput.Player.Drag.ReadValue<Vector2>().y > 60)
                 {
-                    if (AttackFx.gameObject.activeSelf)
+                    if (AttackFx.activeSelf)
                     {
                         AttackJump();
                     }
@@ -192,7 +192,7 @@ public class Staff : MonoBehaviour
         }
         if (judge)
         {
-            if (RushFx.gameObject.activeSelf)
+            if (RushFx.activeSelf)
                 RushHit();
             else Bump();
         }
@@ -390,7 +390,7 @@ public class Staff : MonoBehaviour
     {
         if (!AttackFx.activeSelf)
         {
-            RunName = ("Run2");
+            RunName = "Run2";
             PlayerSpeed++;
             god = true;
             AttackFx.SetActive(true);
@@ -454,7 +454,7 @@ public class Staff : MonoBehaviour
                 AttractThing(6, "金币");
             }, 
                 () => {
-                    M_Transform.DORotate(new Vector3(0, 0, 0), 0.7f);
+                    M_Transform.DORotate(Vector3.zero, 0.7f);
                     M_Transform.DOMoveY(0, 0.7f);
                     M_Rigidbody.constraints = RigidbodyConstraints.FreezeRotation;
                     M_AnimancerAnimation.GotoAnimtion("FlyBefore");
@@ -502,7 +502,7 @@ public class Staff : MonoBehaviour
         {
             // When no name is given, every object on the layer is pulled; otherwise only names
             // containing it are pulled.
-            if (name == null || name != null && target.name.Contains(name))
+            if (name == null || target.name.Contains(name))
             {
                 Transform Moving = target.transform;
                 if (layer == 9)
@@ -515,7 +515,7 @@ public class Staff : MonoBehaviour
                     if (Vector3.Distance(Moving.position, M_Transform.position + Vector3.up * 0.3f) < 0.3f)
                     {
                         Moving.gameObject.layer = 7;
-                        Moving.transform.GetChild(0).gameObject.layer = 7;
+                        Moving.GetChild(0).gameObject.layer = 7;
                         MasterAudio.PlaySound3DAtVector3("金币", M_Transform.position);
                     }
                 }
@@ -560,8 +560,6 @@ public class Staff : MonoBehaviour
                     Res_Name = "障碍";
                 else if (obstacle.gameObject.name.Contains("斜面"))
                     Res_Name = "train_Slope";
-                else
-                    Res_Name = "train_Yellow";
                 // Pooled prebroken copies replace the obstacle, then are reset and returned 4 s
                 // later.
                 RayfireRigidRoot m_rigidroot = GameCenter.instance.GetObject_Preload_Name(Res_Name, obstacle.transform.position, Quaternion.identity).GetComponent<RayfireRigidRoot>();
@@ -569,7 +567,7 @@ public class Staff : MonoBehaviour
                 MasterAudio.PlaySound3DAtVector3("破碎", M_Transform.position);
                 MasterAudio.PlaySound3DAtVector3("碎片掉落", M_Transform.position);
                 GameCenter.instance.AddTimingAction(4, null, () => { 
-                    m_rigidroot.GetComponent<RayfireRigidRoot>().ResetRigidRoot();
+                    m_rigidroot.ResetRigidRoot();
                     GameCenter.instance.PutObject(m_rigidroot.gameObject, 0); });
             }
         }
