@@ -7,7 +7,7 @@ using Xunit;
 // The scene is the engine's static state: one test at a time, each on a new scene.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>One test a job of shared/JOBS.md, played through the example's scene, then the rules they rest on.</summary>
+/// <summary>One test a job, played through the example's scene, then the rules they rest on.</summary>
 public class JobTests
 {
     private readonly Scene scene = new Scene();
