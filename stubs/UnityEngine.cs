@@ -132,7 +132,6 @@ namespace UnityEngine
             Host.objects.Add(this);
         }
 
-        public GameObject gameObject => this;
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public bool CompareTag(string tag) => this.tag == tag;
         public T GetComponent<T>() where T : Component => components.OfType<T>().FirstOrDefault();
